@@ -54,7 +54,7 @@ namespace WebParseLib
 
         public static string KenshuUrl { get { return kenshuUrl; } }
 
-        public static string TodayFileName { get { return DateTime.Today.ToShortDateString() + ".htm"; } }
+        public static string TodayFileName { get { return DateTime.Today.ToString("yyyy-MM-dd") + ".htm"; } }
 
         /// <summary>
         /// 格式化html表格行内容
@@ -74,7 +74,7 @@ namespace WebParseLib
         /// <param name="bodyText">html文档的main内容（即表格的行列）</param>
         public static void CreateHtml(string bodyText)
         {
-            string fileName = DateTime.Today.ToShortDateString() + ".htm";
+            string fileName = TodayFileName;
             string title = "啃书 " + DateTime.Today.ToShortDateString();
             using (StreamWriter sw = new StreamWriter(FilePath + "\\" + fileName, false, Encoding.Default))
             {

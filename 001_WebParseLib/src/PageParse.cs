@@ -93,6 +93,7 @@ namespace WebParseLib
         public void GetPageUpdatedText()
         {
             StringBuilder html = new StringBuilder();//展示的
+            updatedFileName = Assistant.TodayFileName;
             if (Assistant.NovelList.Count > 0)
             {
                 updatedText = new StringBuilder();//发布的

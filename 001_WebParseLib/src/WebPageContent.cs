@@ -75,6 +75,7 @@ namespace WebParseLib
                 //返回结果网页（html）代码
 
                 string content = sr.ReadToEnd();
+                response.Close();
 
                 err = string.Empty;
                 return content;
@@ -122,6 +123,7 @@ namespace WebParseLib
                 //返回结果网页（html）代码
 
                 string content = sr.ReadToEnd();
+                response.Close();
 
                 err = string.Empty;
                 return content;

@@ -102,12 +102,12 @@ namespace ScanWebUpdated
         {
             WebPageContent page = new WebPageContent();
             string re = "";
-            StringBuilder sb = new StringBuilder(page.GetWebPage(Assistant.KenshuUrl, ref re));
+            StringBuilder sb = new StringBuilder(page.GetWebPage(Assistant.KenshuUrl, out re));
             List<string> tmpUrls = page.GetWebPageUrls(sb.ToString());
             // Linked pages are appended after the listing page, in the order GetWebPageUrls
             // returned them.
             foreach (string url in tmpUrls)
-                sb.Append(page.GetWebPage(url, ref re));
+                sb.Append(page.GetWebPage(url, out re));
 
             PageParse pagea = new PageParse(sb.ToString());
             pagea.GetPageUpdatedLinks();
