@@ -75,7 +75,6 @@ namespace WebParseLib
                 //返回结果网页（html）代码
 
                 string content = sr.ReadToEnd();
-                response.Close();
 
                 err = string.Empty;
                 return content;
@@ -84,6 +83,11 @@ namespace WebParseLib
             {
                 err = ex.Message;
                 return string.Empty;
+            }
+            finally
+            {
+                if (sr != null) sr.Close();
+                if (response != null) response.Close();
             }
 
         }
@@ -123,7 +127,6 @@ namespace WebParseLib
                 //返回结果网页（html）代码
 
                 string content = sr.ReadToEnd();
-                response.Close();
 
                 err = string.Empty;
                 return content;
@@ -132,6 +135,11 @@ namespace WebParseLib
             {
                 err = ex.Message;
                 return string.Empty;
+            }
+            finally
+            {
+                if (sr != null) sr.Close();
+                if (response != null) response.Close();
             }
 
         }

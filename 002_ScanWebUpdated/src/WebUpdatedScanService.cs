@@ -2,8 +2,8 @@
  * Runs a periodic scan as a Windows service. OnStart launches a thread that only creates a timer,
  * which fires at once and then every four hours. Each tick downloads the listing page and every
  * page it links to, joins their text, and passes it to PageParse. The thread and timer live in
- * static fields shared by OnStart and OnStop, and IsStartSubmit stops a second start from creating
- * another thread.
+ * static fields shared by OnStart, OnStop, OnPause and OnContinue, and IsStartSubmit stops a
+ * second start from creating another thread.
  */
 using System;
 using System.Threading;
@@ -67,10 +67,28 @@ namespace ScanWebUpdated
         {
             // Clears the guard first so a later OnStart can create a fresh thread and timer.
             this.IsStartSubmit = false;
+            WebUpdatedScanService.thread.Join();
             WebUpdatedScanService.timer.Dispose();
             WebUpdatedScanService.timer = null;
             WebUpdatedScanService.thread.Abort();
             WebUpdatedScanService.thread = null;
+        }
+
+        /// <summary>
+        /// 暂停服务时执行的代码
+        /// </summary>
+        protected override void OnPause()
+        {
+            WebUpdatedScanService.thread.Join();
+            WebUpdatedScanService.timer.Change(Timeout.Infinite, Timeout.Infinite);
+        }
+
+        /// <summary>
+        /// 继续服务时执行的代码
+        /// </summary>
+        protected override void OnContinue()
+        {
+            WebUpdatedScanService.timer.Change(TimeSpan.Zero, System.TimeSpan.FromHours(4));
         }
 
         private void StartNewThread()
