@@ -42,7 +42,7 @@ namespace WebParseLib
         /// <summary>
         /// 匹配引号里面的内容（匹配分页）
         /// </summary>
-        public static Regex Regex_Quotes_２ { get { return new Regex("(?<=\")forumdisplay.php.+?(?=\")", RegexOptions.Compiled); } }
+        public static Regex Regex_Quotes_2 { get { return new Regex("(?<=\")forumdisplay.php.+?(?=\")", RegexOptions.Compiled); } }
 
         /// <summary>
         /// 匹配小说更新列表中目标小说名称的a标签

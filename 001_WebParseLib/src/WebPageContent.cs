@@ -160,7 +160,7 @@ namespace WebParseLib
                     Match match_brackets = Regexes.Regex_Brackets.Match(m.Value);
                     if (match_brackets != null && match_brackets.Value.Length == 1 && Regexes.Regex_Number.IsMatch(match_brackets.Value))
                     {
-                        Match match_quotes_2 = Regexes.Regex_Quotes_２.Match(m.Value);
+                        Match match_quotes_2 = Regexes.Regex_Quotes_2.Match(m.Value);
                         string url = webUrl + match_quotes_2.Value.Replace("&amp;", "&");
                         if (!list.Contains(url)) list.Add(url);
                     }
