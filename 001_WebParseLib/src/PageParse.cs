@@ -21,12 +21,12 @@ namespace WebParseLib
         /// 更新文档的名称
         /// </summary>
         string updatedFileName = "";
-        public string UpdatedFileName { get { if (updatedFileName == "") GetPageUpdatedText();; return updatedFileName; } }
+        public string UpdatedFileName { get { if (updatedFileName == "") GetPageUpdatedText(); return updatedFileName; } }
 
         /// <summary>
         /// 更新列表，此部分用于展示的
         /// </summary>
-        public string UpdatedLinksText { get { if (updatedText == null) GetPageUpdatedText(); ; return updatedText == null ? "" : updatedText.ToString(); } }
+        public string UpdatedLinksText { get { if (updatedText == null) GetPageUpdatedText(); return updatedText == null ? "" : updatedText.ToString(); } }
 
 
 
