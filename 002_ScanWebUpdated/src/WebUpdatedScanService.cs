@@ -119,16 +119,16 @@ namespace ScanWebUpdated
         private void StartScan(object state)
         {
             WebPageContent page = new WebPageContent();
-            string re = "";
-            StringBuilder sb = new StringBuilder(page.GetWebPage(Assistant.KenshuUrl, out re));
+            string err = "";
+            StringBuilder sb = new StringBuilder(page.GetWebPage(Assistant.KenshuUrl, out err));
             List<string> tmpUrls = page.GetWebPageUrls(sb.ToString());
             // Linked pages are appended after the listing page, in the order GetWebPageUrls
             // returned them.
             foreach (string url in tmpUrls)
-                sb.Append(page.GetWebPage(url, out re));
+                sb.Append(page.GetWebPage(url, out err));
 
-            PageParse pagea = new PageParse(sb.ToString());
-            pagea.GetPageUpdatedLinks();
+            PageParse pageParse = new PageParse(sb.ToString());
+            pageParse.GetPageUpdatedLinks();
         }
     }
 }
